@@ -57,6 +57,8 @@ public sealed partial class ThemedImageFactory
 		// The timer works as a one-shot delayed reset. Its tick clears the overlay and progress,
 		// then stops the timer. The interval is in milliseconds and must be at least 1, or
 		// Timer.Interval throws.
+		// The handler is removed first, so repeated calls keep a single one.
+		overlayTimer.Tick -= new EventHandler(OverlayTimer_Tick);
 		overlayTimer.Tick += new EventHandler(OverlayTimer_Tick);
 		overlayTimer.Enabled = true;
 	}
@@ -98,11 +100,11 @@ public sealed partial class ThemedImageFactory
 		using (System.Drawing.Graphics graphics = System.Drawing.Graphics.FromImage(bitmap))
 		{
 			graphics.DrawImage(bitmap, 0, 0, size.Width, size.Height);
-			System.Drawing.SolidBrush brush = new System.Drawing.SolidBrush(System.Drawing.Color.White);
+			System.Drawing.SolidBrush brush = new System.Drawing.SolidBrush(backColor);
 			graphics.FillRectangle(brush, 0, 0, size.Width, size.Height);
 			BorderEdge selectedEdge = edge;
 			// Each case draws a one-pixel line in borderColor along the named edge. Rectangle
-			// draws all four. Any other value leaves the image plain white.
+			// draws all four. Any other value leaves the image plain backColor.
 			switch (selectedEdge)
 			{
 				case BorderEdge.Top:
@@ -441,48 +443,58 @@ public sealed partial class ThemedImageFactory
 			if (!isRendering)
 			{
 				isRendering = true;
-				System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(size.Width, size.Height);
-				using (System.Drawing.Graphics graphics = System.Drawing.Graphics.FromImage(bitmap))
+				try
 				{
-					graphics.DrawImage(bitmap, 0, 0, size.Width, size.Height);
-					System.Drawing.SolidBrush brush = new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(77, 77, 77));
-					graphics.FillRectangle(brush, 0, 0, size.Width, size.Height);
-					brush = new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(37, 37, 37));
-					graphics.FillRectangle(brush, 1, 1, size.Width - 2, size.Height - 2);
-					brush = new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(46, 46, 46));
-					graphics.FillRectangle(brush, 2, 2, size.Width - 4, size.Height - 4);
-				}
-
-				if (!string.IsNullOrEmpty(text))
-				{
-					System.Drawing.Size originalSize = size;
-					// Text is drawn at scale times the size and font, then shrunk back, for
-					// smoother edges. Example: 100x20 with scale 3 gives a 300x60 work bitmap and
-					// a font three times fontSize. Under checked, a product past int.MaxValue
-					// throws OverflowException.
-					size = new System.Drawing.Size(size.Width * scale, size.Height * scale);
-					// The new bitmap starts fully transparent, so after shrinking only the text
-					// pixels cover the frame already drawn.
-					System.Drawing.Bitmap scaledBitmap = new System.Drawing.Bitmap(size.Width, size.Height);
-					using (System.Drawing.Graphics scaledGraphics = System.Drawing.Graphics.FromImage(scaledBitmap))
+					System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(size.Width, size.Height);
+					using (System.Drawing.Graphics graphics = System.Drawing.Graphics.FromImage(bitmap))
 					{
-						scaledGraphics.DrawImage(scaledBitmap, 0, 0, size.Width, size.Height);
-						System.Drawing.FontFamily fontFamily = new System.Drawing.FontFamily(StringDecryptor.DecryptString(-1158423542));
-						System.Drawing.Font font = new System.Drawing.Font(fontFamily, fontSize * (float)scale, System.Drawing.FontStyle.Regular);
-						// Vertical position is half the scaled height minus the font's em size in
-						// points. Example: height 60 and a 24-point font gives 30 - 24 = 6.
-						scaledGraphics.DrawString(text, font, new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(224, 224, 224)), 5f, (float)(size.Height / 2) - font.Size);
+						graphics.DrawImage(bitmap, 0, 0, size.Width, size.Height);
+						System.Drawing.SolidBrush brush = new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(77, 77, 77));
+						graphics.FillRectangle(brush, 0, 0, size.Width, size.Height);
+						brush = new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(37, 37, 37));
+						graphics.FillRectangle(brush, 1, 1, size.Width - 2, size.Height - 2);
+						brush = new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(46, 46, 46));
+						graphics.FillRectangle(brush, 2, 2, size.Width - 4, size.Height - 4);
 					}
 
-					using (System.Drawing.Graphics targetGraphics = System.Drawing.Graphics.FromImage(bitmap))
+					if (!string.IsNullOrEmpty(text))
 					{
-						targetGraphics.DrawImage(bitmap, 0, 0, originalSize.Width, originalSize.Height);
-						targetGraphics.DrawImage(ResizeBitmap(scaledBitmap, originalSize.Width, originalSize.Height), 0, 0, originalSize.Width, originalSize.Height);
-					}
-				}
+						System.Drawing.Size originalSize = size;
+						// Text is drawn at scale times the size and font, then shrunk back, for
+						// smoother edges. Example: 100x20 with scale 3 gives a 300x60 work bitmap and
+						// a font three times fontSize. Under checked, a product past int.MaxValue
+						// throws OverflowException.
+						size = new System.Drawing.Size(size.Width * scale, size.Height * scale);
+						// The new bitmap starts fully transparent, so after shrinking only the text
+						// pixels cover the frame already drawn.
+						System.Drawing.Bitmap scaledBitmap = new System.Drawing.Bitmap(size.Width, size.Height);
+						using (System.Drawing.Graphics scaledGraphics = System.Drawing.Graphics.FromImage(scaledBitmap))
+						{
+							scaledGraphics.DrawImage(scaledBitmap, 0, 0, size.Width, size.Height);
+							System.Drawing.FontFamily fontFamily = new System.Drawing.FontFamily(StringDecryptor.DecryptString(-1158423542));
+							System.Drawing.Font font = new System.Drawing.Font(fontFamily, fontSize * (float)scale, System.Drawing.FontStyle.Regular);
+							// Vertical position is half the scaled height minus the font's em size in
+							// points. Example: height 60 and a 24-point font gives 30 - 24 = 6.
+							scaledGraphics.DrawString(text, font, new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(224, 224, 224)), 5f, (float)(size.Height / 2) - font.Size);
+						}
 
-				isRendering = false;
-				return bitmap;
+						using (System.Drawing.Graphics targetGraphics = System.Drawing.Graphics.FromImage(bitmap))
+						{
+							targetGraphics.DrawImage(bitmap, 0, 0, originalSize.Width, originalSize.Height);
+							System.Drawing.Bitmap resizedBitmap = ResizeBitmap(scaledBitmap, originalSize.Width, originalSize.Height);
+							targetGraphics.DrawImage(resizedBitmap, 0, 0, originalSize.Width, originalSize.Height);
+							resizedBitmap.Dispose();
+						}
+
+						scaledBitmap.Dispose();
+					}
+
+					return bitmap;
+				}
+				finally
+				{
+					isRendering = false;
+				}
 			}
 		}
 

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
@@ -38,16 +39,16 @@ public class ImageTests
             Image image = factory.CreateEdgeImage(size, edges[e], Color.Gray, Color.Blue);
             for (int m = 0; m < middles.Length; m++)
             {
-                Assert.Equal((m == e ? Color.Blue : Color.White).ToArgb(), At(image, middles[m].X, middles[m].Y));
+                Assert.Equal((m == e ? Color.Blue : Color.Gray).ToArgb(), At(image, middles[m].X, middles[m].Y));
             }
-            Assert.Equal(Color.White.ToArgb(), At(image, 5, 4));
+            Assert.Equal(Color.Gray.ToArgb(), At(image, 5, 4));
         }
         Image rectangle = factory.CreateEdgeImage(size, BorderEdge.Rectangle, Color.Gray, Color.Blue);
         foreach (Point middle in middles)
         {
             Assert.Equal(Color.Blue.ToArgb(), At(rectangle, middle.X, middle.Y));
         }
-        Assert.Equal(Color.White.ToArgb(), At(rectangle, 5, 4));
+        Assert.Equal(Color.Gray.ToArgb(), At(rectangle, 5, 4));
     }
 
     [Fact]
@@ -119,6 +120,9 @@ public class ImageTests
             Assert.Equal(Grey(46), At(image, 2, 2));
             Assert.Equal(Grey(46), At(image, 10, 5));
         }
+        // A call that throws while drawing does not keep later calls out.
+        Assert.Throws<OverflowException>(() => factory.CreateScaledLabelImage(size, "Label", 8f, int.MaxValue));
+        Assert.NotNull(factory.CreateScaledLabelImage(size, null, 8f, 3));
     }
 
     [Fact]
