@@ -369,7 +369,7 @@ internal static partial class StringDecryptor
                 cache.Store(id, text);
                 // At a set entry count the stream and keys are dropped. A later miss reopens and
                 // reseeds.
-                if (cache.Count2() == baseKey + -2079994300 + mixKey)
+                if (cache.GetCount() == baseKey + -2079994300 + mixKey)
                 {
                     reader.Release();
                     reader = null;
@@ -390,7 +390,6 @@ internal static partial class StringDecryptor
     /// Integer-keyed table using open addressing and linear probing. The size is a power of two so
     /// that hash &amp; (size-1) selects the slot, and a null Value marks an empty slot.
     /// </summary>
-    [DefaultMember("Item")]
     internal sealed class StringCache
     {
         private StringCache.Bucket[] buckets;
@@ -421,7 +420,7 @@ internal static partial class StringDecryptor
             this.buckets = new StringCache.Bucket[size];
         }
 
-        public int Count2()
+        public int GetCount()
         {
             return this.count;
         }

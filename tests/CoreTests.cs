@@ -31,12 +31,12 @@ public class CoreTests
         Assert.Null(cache.Find(33));
         cache.Store(1, "c");
         Assert.Equal("c", cache.Find(1));
-        Assert.Equal(2, cache.Count2());
+        Assert.Equal(2, cache.GetCount());
         for (int i = -10; i < 20; i++)
         {
             cache.Store(i * 16, "v" + i);
         }
-        Assert.Equal(32, cache.Count2());
+        Assert.Equal(32, cache.GetCount());
         for (int i = -10; i < 20; i++)
         {
             Assert.Equal("v" + i, cache.Find(i * 16));
