@@ -5,26 +5,26 @@ internal static class Cipher
 {
     public static byte[] Decrypt(byte[] key, byte[] data)
     {
-        byte b = key[1];
-        int num = data.Length;
-        byte b2 = (byte)(num + 11 ^ b + 7);
-        uint num2 = (uint)((long)key[0] | (long)key[2] << 8) + ((uint)b2 << 3);
-        ushort num3 = 0;
-        for (int i = 0; i < num; i++)
+        byte keyByte = key[1];
+        int length = data.Length;
+        byte previous = (byte)(length + 11 ^ keyByte + 7);
+        uint generator = (uint)(key[0] | key[2] << 8) + ((uint)previous << 3);
+        ushort bits = 0;
+        for (int i = 0; i < length; i++)
         {
             if ((i & 1) == 0)
             {
                 // One generator step yields 16 bits, used low byte first over two data bytes.
-                num2 = num2 * 214013u + 2531011u;
-                num3 = (ushort)(num2 >> 16);
+                generator = generator * 214013u + 2531011u;
+                bits = (ushort)(generator >> 16);
             }
-            byte b3 = (byte)num3;
-            num3 = (ushort)(num3 >> 8);
-            byte b4 = data[i];
-            data[i] = (byte)((int)b4 ^ (int)b ^ b2 + 3 ^ (int)b3);
+            byte generatorByte = (byte)bits;
+            bits = (ushort)(bits >> 8);
+            byte current = data[i];
+            data[i] = (byte)(current ^ keyByte ^ previous + 3 ^ generatorByte);
             // Each byte's mask uses the previous ciphertext byte, so bytes must be decoded in
             // order.
-            b2 = b4;
+            previous = current;
         }
         return data;
     }
