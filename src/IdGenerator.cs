@@ -7,12 +7,11 @@ public sealed class IdGenerator
     {
     }
 
-    private static int key = 0;
+    private static int counter = 0;
 
     public static int NextId()
     {
         // The first call returns 0, the next 1, and so on.
-        int k = key++;
-        return k;
+        return counter++;
     }
 }
