@@ -14,10 +14,10 @@ internal sealed class ZipArchiver
 
     /// <summary>
     /// Packs only the files directly inside SourceDir and skips subfolders. Entries are named by
-    /// file name alone, so the archive is flat. CompressionType goes straight to SetLevel: 0
+    /// file name alone, so the archive is flat. CompressionLevel goes straight to SetLevel: 0
     /// stores, 9 packs tightest.
     /// </summary>
-    public static void CompressDirectory(string SourceDir, string CompressedFilepath, int CompressionType)
+    public static void CompressDirectory(string SourceDir, string CompressedFilepath, int CompressionLevel)
     {
         try
         {
@@ -25,7 +25,7 @@ internal sealed class ZipArchiver
 
             using (ZipOutputStream ZipSourceFile = new ZipOutputStream(File.Create(CompressedFilepath)))
             {
-                ZipSourceFile.SetLevel(CompressionType);
+                ZipSourceFile.SetLevel(CompressionLevel);
                 byte[] InBuffer = new byte[4096];
 
                 foreach (string Filename in Files)
@@ -65,13 +65,13 @@ internal sealed class ZipArchiver
         }
     }
 
-    public static void CompressFile(string Filename, string CompressedFilepath, int CompressionType)
+    public static void CompressFile(string Filename, string CompressedFilepath, int CompressionLevel)
     {
         try
         {
             using (ZipOutputStream ZipSourceFile = new ZipOutputStream(File.Create(CompressedFilepath)))
             {
-                ZipSourceFile.SetLevel(CompressionType);
+                ZipSourceFile.SetLevel(CompressionLevel);
                 byte[] InBuffer = new byte[4096];
 
 
