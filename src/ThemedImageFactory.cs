@@ -43,7 +43,7 @@ public sealed partial class ThemedImageFactory
 			{
 				Microsoft.WindowsAPICodePack.Taskbar.TaskbarManager taskbar = Microsoft.WindowsAPICodePack.Taskbar.TaskbarManager.Instance;
 				// A null icon removes any overlay.
-				taskbar.SetOverlayIcon(null as Icon, string.Empty);
+				taskbar.SetOverlayIcon(null, string.Empty);
 				// Passing NoProgress hides the bar. The 100/100 value is only set first so the
 				// state call comes last.
 				SetTaskbarProgress(100, 100, Microsoft.WindowsAPICodePack.Taskbar.TaskbarProgressBarState.NoProgress);
@@ -70,7 +70,7 @@ public sealed partial class ThemedImageFactory
 			if (System.Environment.OSVersion.Version.Major >= 6)
 			{
 				Microsoft.WindowsAPICodePack.Taskbar.TaskbarManager taskbar = Microsoft.WindowsAPICodePack.Taskbar.TaskbarManager.Instance;
-				taskbar.SetOverlayIcon(null as Icon, string.Empty);
+				taskbar.SetOverlayIcon(null, string.Empty);
 				SetTaskbarProgress(100, 100, Microsoft.WindowsAPICodePack.Taskbar.TaskbarProgressBarState.NoProgress);
 			}
 		}
@@ -102,10 +102,9 @@ public sealed partial class ThemedImageFactory
 			graphics.DrawImage(bitmap, 0, 0, size.Width, size.Height);
 			System.Drawing.SolidBrush brush = new System.Drawing.SolidBrush(backColor);
 			graphics.FillRectangle(brush, 0, 0, size.Width, size.Height);
-			BorderEdge selectedEdge = edge;
 			// Each case draws a one-pixel line in borderColor along the named edge. Rectangle
 			// draws all four. Any other value leaves the image plain backColor.
-			switch (selectedEdge)
+			switch (edge)
 			{
 				case BorderEdge.Top:
 					brush = new System.Drawing.SolidBrush(borderColor);
@@ -149,9 +148,7 @@ public sealed partial class ThemedImageFactory
 			}
 		}
 
-		{
-			return bitmap;
-		}
+		return bitmap;
 	}
 
 	public Image CreateVerticalTextImage(Size size, string text, float fontSize, string fontFamily, System.Drawing.Point padding, System.Drawing.Color backColor)
@@ -170,7 +167,7 @@ public sealed partial class ThemedImageFactory
 			};
 			checked
 			{
-				System.Drawing.RectangleF layoutRect = new System.Drawing.RectangleF(0f, 0f, (float)size.Width, (float)size.Height);
+				System.Drawing.RectangleF layoutRect = new System.Drawing.RectangleF(0f, 0f, size.Width, size.Height);
 				System.Drawing.StringFormat format = new System.Drawing.StringFormat();
 				// DirectionVertical runs the text top to bottom, so its measured height follows
 				// the text length.
@@ -194,9 +191,7 @@ public sealed partial class ThemedImageFactory
 			}
 		}
 
-		{
-			return result;
-		}
+		return result;
 	}
 
 	public Image CreateBlockMapImage(Size size, System.Drawing.Color backColor, List<ColorBlock> blocks)
@@ -216,9 +211,7 @@ public sealed partial class ThemedImageFactory
 			}
 		}
 
-		{
-			return bitmap;
-		}
+		return bitmap;
 	}
 
 	public Image CreateStripedImage(Size size, int length)
@@ -249,9 +242,7 @@ public sealed partial class ThemedImageFactory
 			}
 		}
 
-		{
-			return bitmap;
-		}
+		return bitmap;
 	}
 
 	public Image CreateHatchedImage(Size size, System.Drawing.Drawing2D.HatchStyle style)
@@ -265,9 +256,7 @@ public sealed partial class ThemedImageFactory
 			graphics.FillRectangle(brush, 0, 0, size.Width, size.Height);
 		}
 
-		{
-			return bitmap;
-		}
+		return bitmap;
 	}
 
 	public Image CreateButtonImage(Size size)
@@ -295,9 +284,7 @@ public sealed partial class ThemedImageFactory
 			}
 		}
 
-		{
-			return bitmap;
-		}
+		return bitmap;
 	}
 
 	public Image CreateLabelImage(Size size, string text)
@@ -321,14 +308,12 @@ public sealed partial class ThemedImageFactory
 					System.Drawing.FontFamily fontFamily = new System.Drawing.FontFamily(StringDecryptor.DecryptString(-1158423542));
 					System.Drawing.Font font = new System.Drawing.Font(fontFamily, 8.25f, System.Drawing.FontStyle.Regular);
 					// With height 24 this puts the text top at 12 - 8.25 = 3.75.
-					graphics.DrawString(text, font, new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(224, 224, 224)), 5f, unchecked((float)(size.Height / 2) - font.Size));
+					graphics.DrawString(text, font, new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(224, 224, 224)), 5f, size.Height / 2 - font.Size);
 				}
 			}
 		}
 
-		{
-			return bitmap;
-		}
+		return bitmap;
 	}
 
 	public Image CreateIconButtonImage(Size size, string text, Image icon, int iconX, int textX, ControlVisualState state)
@@ -346,9 +331,7 @@ public sealed partial class ThemedImageFactory
 			}
 		}
 
-		{
-			return bitmap;
-		}
+		return bitmap;
 	}
 
 	public Image CreateTextButtonImage(Size size, string text, ControlVisualState state, int textX)
@@ -421,12 +404,11 @@ public sealed partial class ThemedImageFactory
 					{
 						System.Drawing.FontFamily fontFamily = new System.Drawing.FontFamily(StringDecryptor.DecryptString(-1158426550));
 						System.Drawing.Font font = new System.Drawing.Font(fontFamily, 8.25f, System.Drawing.FontStyle.Bold);
-						System.Drawing.SizeF textSize = default(System.Drawing.SizeF);
-						textSize = graphics.MeasureString(text, font);
+						System.Drawing.SizeF textSize = graphics.MeasureString(text, font);
 						// A textX of 0 means centre the text horizontally. Example: width 100 and
 						// text 40 wide gives x = 50 - 20 = 30. The halves of the width and height
 						// use integer division, so an odd width of 101 also gives 50.
-						graphics.DrawString(text, font, new System.Drawing.SolidBrush(textColor), 0 != textX ? (float)textX : ((float)(size.Width / 2) - textSize.Width / 2f), (float)(size.Height / 2) - textSize.Height / 2f);
+						graphics.DrawString(text, font, new System.Drawing.SolidBrush(textColor), textX != 0 ? textX : size.Width / 2 - textSize.Width / 2f, size.Height / 2 - textSize.Height / 2f);
 					}
 				}
 			}
@@ -472,10 +454,10 @@ public sealed partial class ThemedImageFactory
 						{
 							scaledGraphics.DrawImage(scaledBitmap, 0, 0, size.Width, size.Height);
 							System.Drawing.FontFamily fontFamily = new System.Drawing.FontFamily(StringDecryptor.DecryptString(-1158423542));
-							System.Drawing.Font font = new System.Drawing.Font(fontFamily, fontSize * (float)scale, System.Drawing.FontStyle.Regular);
+							System.Drawing.Font font = new System.Drawing.Font(fontFamily, fontSize * scale, System.Drawing.FontStyle.Regular);
 							// Vertical position is half the scaled height minus the font's em size in
 							// points. Example: height 60 and a 24-point font gives 30 - 24 = 6.
-							scaledGraphics.DrawString(text, font, new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(224, 224, 224)), 5f, (float)(size.Height / 2) - font.Size);
+							scaledGraphics.DrawString(text, font, new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(224, 224, 224)), 5f, size.Height / 2 - font.Size);
 						}
 
 						using (System.Drawing.Graphics targetGraphics = System.Drawing.Graphics.FromImage(bitmap))
@@ -530,13 +512,11 @@ public sealed partial class ThemedImageFactory
 				}
 				finally
 				{
-					((IDisposable)attributes).Dispose();
+					attributes.Dispose();
 				}
 			}
 
-			{
-				return bitmap;
-			}
+			return bitmap;
 		}
 	}
 
@@ -550,13 +530,12 @@ public sealed partial class ThemedImageFactory
 			graphics.FillRectangle(brush, 0, 0, size.Width, size.Height);
 			checked
 			{
-				ControlVisualState selectedState = state;
 				System.Drawing.Rectangle normalRect;
 				System.Drawing.Drawing2D.LinearGradientBrush normalBrush;
 				System.Drawing.Rectangle hoverRect;
 				System.Drawing.Drawing2D.LinearGradientBrush hoverBrush;
 				// States other than Normal and Hover get no face, leaving the black base.
-				switch (selectedState)
+				switch (state)
 				{
 					case ControlVisualState.Normal:
 						normalRect = new System.Drawing.Rectangle(0, 0, size.Width, size.Height);
@@ -583,17 +562,15 @@ public sealed partial class ThemedImageFactory
 				{
 					System.Drawing.FontFamily fontFamily = new System.Drawing.FontFamily(StringDecryptor.DecryptString(-1158423542));
 					System.Drawing.Font font = new System.Drawing.Font(fontFamily, 8.25f, System.Drawing.FontStyle.Regular);
-					graphics.DrawString(text, font, new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(50, 50, 50)), 5f, (float)(size.Height / 2) - font.Size + 1f);
+					graphics.DrawString(text, font, new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(50, 50, 50)), 5f, size.Height / 2 - font.Size + 1f);
 					// The text is drawn twice. The dark copy one pixel lower acts as a shadow, so
 					// it has to be drawn before the WhiteSmoke copy.
-					graphics.DrawString(text, font, System.Drawing.Brushes.WhiteSmoke, 5f, (float)(size.Height / 2) - font.Size);
+					graphics.DrawString(text, font, System.Drawing.Brushes.WhiteSmoke, 5f, size.Height / 2 - font.Size);
 				}
 			}
 		}
 
-		{
-			return bitmap;
-		}
+		return bitmap;
 	}
 
 	public Image CreateGradientIconImage(Size size, ControlVisualState state, Image icon, System.Drawing.Point iconLocation, string text)
@@ -606,12 +583,11 @@ public sealed partial class ThemedImageFactory
 				graphics.DrawImage(bitmap, 0, 0, size.Width, size.Height);
 				System.Drawing.SolidBrush brush = new System.Drawing.SolidBrush(System.Drawing.Color.Black);
 				graphics.FillRectangle(brush, 0, 0, size.Width, size.Height);
-				ControlVisualState selectedState = state;
 				System.Drawing.Rectangle normalRect;
 				System.Drawing.Drawing2D.LinearGradientBrush normalBrush;
 				System.Drawing.Rectangle hoverRect;
 				System.Drawing.Drawing2D.LinearGradientBrush hoverBrush;
-				switch (selectedState)
+				switch (state)
 				{
 					case ControlVisualState.Normal:
 						normalRect = new System.Drawing.Rectangle(0, 0, size.Width, size.Height);
@@ -636,8 +612,8 @@ public sealed partial class ThemedImageFactory
 				{
 					System.Drawing.FontFamily fontFamily = new System.Drawing.FontFamily(StringDecryptor.DecryptString(-1158423542));
 					System.Drawing.Font font = new System.Drawing.Font(fontFamily, 8.25f, System.Drawing.FontStyle.Regular);
-					graphics.DrawString(text, font, new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(50, 50, 50)), 5f, (float)(size.Height / 2) - font.Size + 1f);
-					graphics.DrawString(text, font, System.Drawing.Brushes.WhiteSmoke, 5f, (float)(size.Height / 2) - font.Size);
+					graphics.DrawString(text, font, new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(50, 50, 50)), 5f, size.Height / 2 - font.Size + 1f);
+					graphics.DrawString(text, font, System.Drawing.Brushes.WhiteSmoke, 5f, size.Height / 2 - font.Size);
 				}
 
 				// The icon is drawn after the text at its native size, so it covers any text
@@ -646,9 +622,7 @@ public sealed partial class ThemedImageFactory
 			}
 		}
 
-		{
-			return bitmap;
-		}
+		return bitmap;
 	}
 
 	/// <summary>
